@@ -1,5 +1,7 @@
 #!/usr/bin/env bash
 # bash run.sh test: builds, starts a throwaway PostgreSQL, runs the tests under Mono, stops the server.
+# bash run.sh example [file.sql ...] UserID ManageDepartmentsID CustomerName ChargePaymentIDs: the same for the example,
+# with each file.sql loaded after the schema.
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
@@ -31,8 +33,15 @@ test)
     awk -F'[:,] *' '/Total:/ { print "tests: " $2 - $4 - $6 - $8 " passed, " $4 + $6 " failed, " $8 " skipped" }' "$data/out"
     exit $status
     ;;
+example)
+    shift
+    [ $# -ge 4 ] || { echo "usage: bash run.sh example [file.sql ...] UserID ManageDepartmentsID CustomerName ChargePaymentIDs" >&2; exit 2; }
+    dotnet build example/WyglClass.Example.csproj -nologo -v q >/dev/null
+    start_db "${@:1:$#-4}"
+    mono example/bin/Debug/net48/WyglClass.Example.exe "${@: -4}"
+    ;;
 *)
-    echo "usage: bash run.sh test" >&2
+    echo "usage: bash run.sh test | example [file.sql ...] UserID ManageDepartmentsID CustomerName ChargePaymentIDs" >&2
     exit 2
     ;;
 esac

@@ -1,5 +1,6 @@
 using System.Data;
 using System.Linq;
+using WyglClass.Example;
 using WyglClass.StoreHouse;
 using Xunit;
 
@@ -80,7 +81,7 @@ INSERT INTO SH_StoreHouseBillDetail VALUES (1,101,NULL,5.5,NULL),(2,101,NULL,4.5
         [Fact]
         public void PermissionFilter_KeepsTheManagedDepartmentsAndTheUsersOwnBills()
         {
-            SignIn(7, "10");
+            Program.SignIn(7, "10");
             StoreHouseBill bills = new StoreHouseBill();
             foreach (DataSet set in new[] { bills.Query("", 0, 1, 20), bills.QueryApplyBillList("", 1, 20), bills.QueryBuyInBillList("", 1, 20),
                 bills.QueryInBillList("", 1, 20), bills.QueryOutBillListPage("", 1, 20) })
@@ -88,7 +89,7 @@ INSERT INTO SH_StoreHouseBillDetail VALUES (1,101,NULL,5.5,NULL),(2,101,NULL,4.5
                 Assert.Equal(new[] { "CK002", "RK001" }, PageBillNos(set));
             }
             Assert.Equal(3, bills.Query("", 1).Rows.Count);
-            SignIn(7, "");
+            Program.SignIn(7, "");
             Assert.Equal(3, bills.Query("").Rows.Count);
         }
 

@@ -5,13 +5,11 @@ namespace COSystemLib.Base
 {
     public class BusinessBase
     {
+        /// <param name="tableName">the business table; nothing that WyglClass calls here reads it</param>
         public BusinessBase(string tableName)
         {
-            TableName = tableName;
             DataSource = new DataSource();
         }
-
-        protected string TableName { get; }
 
         protected DataSource DataSource { get; }
     }
