@@ -36,8 +36,7 @@ namespace WyglClass.StoreHouse
 
             if (dtUserPer.Rows.Count == 1)
             {
-                string userDepartmentsID = dtUserPer.Rows[0]["ManageDepartmentsID"].ToString();
-                return userDepartmentsID;
+                return dtUserPer.Rows[0]["ManageDepartmentsID"].ToString();
                
             }
             else
